@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class TransformParticles : MonoBehaviour
+{
+    [SerializeField] private ParticleSystem particles = null;
+    public ParticleSystem Particles => particles;
+}
