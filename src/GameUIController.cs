@@ -55,6 +55,8 @@ public class GameUIController : Singleton<GameUIController>
         SecondChanceView.Instance.EventOnGameOver += () => delayedPointsCount = 0;
         InputHandler.Instance.EventOnGoToMenu += CheckDelayedPoints;
         InputHandler.Instance.EventOnContinueGame += CheckDelayedPoints;
+        InputHandler.Instance.EventOnStartGame += OnStartGame;
+        InputHandler.Instance.EventOnContinueGame += OnResetGame;
         RubyManager.Instance.EventOnRubyJustCollected += () => { RubyCount++; };
         ball = Ball.Instance.BallMovement;
         ball.EventOnStartJump += OnBallStartJump;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using ExtensionMethods;
 
 /// <summary>
 /// Mesh piece for one opening in a ring, written into vertex and triangle lists shared with the

@@ -1,10 +1,8 @@
 using System.Linq;
 using System;
 using UnityEngine;
-using Tools;
 
 using Random = UnityEngine.Random;
-using ExtensionMethods;
 
 /// <summary>
 /// Seven vertex indices at a gap edge; the indexer order differs from the field and constructor
@@ -253,7 +251,7 @@ public class GapGenerator : Singleton<GapGenerator>
                 AnimatedGap animGap = animatedGapPool.Get();
                 gi.PutAnimatedGap(animGap, animatedGapPool);
 
-                AnimationMode mode = AnimationMode.PING_PONG;
+                AnimationMode mode = AnimationMode.PingPong;
                 switch (at)
                 {
                     case 0:

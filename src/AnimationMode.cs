@@ -1,0 +1,5 @@
+public enum AnimationMode
+{
+    PingPong,
+    Loop
+}
