@@ -101,6 +101,11 @@ public partial class GameScene
                 s.Append(toggle.IsOn ? " [x]" : " [ ]").Append(toggle.name);
         s.Append('\n');
 
+        var camera = Camera.main;
+        s.AppendFormat("graphics: screen {0}x{1}, quality {2}, shadows {3}, antialiasing {4}, bloom {5}, HDR {6}, MSAA {7}\n",
+            Screen.width, Screen.height, QualitySettings.GetQualityLevel(), QualitySettings.shadows, QualitySettings.antiAliasing,
+            camera.GetComponent<Bloom>().enabled, camera.allowHDR, camera.allowMSAA);
+
         var ball = Get<BallMovement>();
         s.AppendFormat(CultureInfo.InvariantCulture, "ball: at {0:0.000} turn, height {1:0.00}, {2}, streak {3}/{4}{5}{6}, skin {7}\n",
             ball.CurrentPos, ball.transform.position.y, ball.IsInteractable ? "alive" : "game over",
