@@ -55,7 +55,8 @@ public class Cylinder : MonoBehaviour, IPoolable
             vertices.Add(rim + vertices[1]);
             vertices.Add(rim + vertices[1]);
         }
-        ownVertices = vertices.Count + 2 * 2 * gaps.Length;
+        // Each opening adds two cut faces of two rim vertices each.
+        ownVertices = vertices.Count + 4 * gaps.Length;
         foreach (GapInfo info in this.gapInfo)
         {
             int start = info.gapSpawnInfo.GetStart(segments);
