@@ -35,6 +35,9 @@ public class CylinderAnimator : Singleton<CylinderAnimator>
 
     public void FadeOut(Vector3 position)
     {
+        // A jump off the ring that is still fading in needs the next ring in place at once.
+        if (!fadeIn.IsInterpolated)
+            PutNextCylinder();
         Fade(fadeOutRing, fadeOut, position, fullScale, Vector3.zero);
         CameraVFX.Instance.FadeOutBloom();
     }
@@ -62,16 +65,20 @@ public class CylinderAnimator : Singleton<CylinderAnimator>
         scale.Reuse(from, to);
     }
 
+    private void PutNextCylinder()
+    {
+        fadeIn.IsInterpolated = true;
+        fadeInRing.gameObject.SetActive(false);
+        EventOnPutNextCylinder?.Invoke();
+    }
+
     private void Update()
     {
         if (!fadeIn.IsInterpolated)
         {
             fadeInRing.localScale = fadeIn.Interpolate(Time.deltaTime / duration);
             if (fadeIn.IsInterpolated)
-            {
-                fadeInRing.gameObject.SetActive(false);
-                EventOnPutNextCylinder?.Invoke();
-            }
+                PutNextCylinder();
         }
         if (!fadeOut.IsInterpolated)
         {

@@ -106,7 +106,7 @@ public class SmoothFinishInterpolator<T> : SmoothInterpolator<T> where T : new()
     {
         get
         {
-            return (Helper.Smoothstep01(percent * 0.5f + 0.5f) - 0.5f) * 2f;
+            return (Helper.Smoothstep01(Mathf.Clamp01(percent * 0.5f + 0.5f)) - 0.5f) * 2f;
         }
     }
 }
