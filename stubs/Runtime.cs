@@ -96,13 +96,17 @@ namespace UnityEngine
 
     public static class Application
     {
-        /// <summary>The GAME_DATA_PATH environment variable, or "save" under the current folder.</summary>
+        /// <summary>
+        /// The GAME_DATA_PATH environment variable, or "save" under the current folder; made if missing,
+        /// as the engine does.
+        /// </summary>
         public static string persistentDataPath
         {
             get
             {
                 string p = Environment.GetEnvironmentVariable("GAME_DATA_PATH");
                 if (string.IsNullOrEmpty(p)) p = Path.Combine(Directory.GetCurrentDirectory(), "save");
+                Directory.CreateDirectory(p);
                 return p.Length > 1 ? p.TrimEnd('/', '\\') : p;
             }
         }
