@@ -238,7 +238,7 @@ public class RuleTests : GameTest
         Assert.True(indicator.gameObject.activeSelf);
         Assert.Equal(0, cleared);
         indicator.P = .975f;
-        Assert.Equal(0, mesh.triangles.Length);
+        Assert.Empty(mesh.triangles);
         Assert.False(indicator.gameObject.activeSelf);
         indicator.P = .99f;
         Assert.Equal(1, cleared);
