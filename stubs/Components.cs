@@ -22,7 +22,6 @@ namespace UnityEngine
             set { var c = new Color32[value?.Length ?? 0]; for (int i = 0; i < c.Length; i++) c[i] = value[i]; m_colors = c; }
         }
         public int vertexCount => m_vertices.Length;
-        public int subMeshCount => 1;
 
         static T[] Copy<T>(T[] a) => a == null ? new T[0] : (T[])a.Clone();
 
@@ -32,7 +31,6 @@ namespace UnityEngine
         public void SetColors(List<Color> c) => colors = c.ToArray();
         public void SetTriangles(List<int> t, int submesh) => m_triangles = t.ToArray();
         public void SetTriangles(int[] t, int submesh) => m_triangles = Copy(t);
-        public int[] GetTriangles(int submesh) => triangles;
 
         public void Clear()
         {
@@ -53,7 +51,6 @@ namespace UnityEngine
             for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
             m_normals = n;
         }
-        public void RecalculateBounds() { }
         public void MarkDynamic() { }
     }
 
@@ -68,7 +65,6 @@ namespace UnityEngine
         public void SetColor(string property, Color value) => m_colors[property] = value;
         /// <summary>Unset colours read as (0, 0, 0, 0).</summary>
         public Color GetColor(string property) => m_colors.TryGetValue(property, out var c) ? c : Color.clear;
-        public bool HasProperty(string property) => m_colors.ContainsKey(property);
     }
 
     public sealed class Sprite : Object { public Sprite() { } }
@@ -162,7 +158,6 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public bool allowHDR, allowMSAA = true, forceIntoRenderTexture;
-        public Color backgroundColor = Color.black;
         /// <summary>The first enabled camera active in the scene.</summary>
         public static Camera main
         {

@@ -128,7 +128,6 @@ namespace UnityEngine
     {
         internal bool m_enabled = true;
         public bool enabled { get => m_enabled; set => m_enabled = value; }
-        public bool isActiveAndEnabled => m_enabled && m_go.activeInHierarchy;
     }
 
     /// <summary>Game scripts. Awake, Start, Update and OnApplicationPause are found by name (see Engine).</summary>
@@ -148,14 +147,11 @@ namespace UnityEngine
     public sealed class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
     [AttributeUsage(AttributeTargets.Field)]
     public sealed class RangeAttribute : Attribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class TooltipAttribute : Attribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1;
+        public Type m_Type0;
         public RequireComponent(Type type) { m_Type0 = type; }
-        public RequireComponent(Type type, Type type2) { m_Type0 = type; m_Type1 = type2; }
     }
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class CreateAssetMenuAttribute : Attribute

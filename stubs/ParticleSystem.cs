@@ -55,7 +55,6 @@ namespace UnityEngine
                 if (index >= s.m_bursts.Length) System.Array.Resize(ref s.m_bursts, index + 1);
                 s.m_bursts[index] = burst;
             }
-            public Burst GetBurst(int index) => s.m_bursts[index];
         }
 
         public struct CustomDataModule

@@ -80,10 +80,7 @@ namespace UnityEngine
 
         public static int GetInt(string key) => GetInt(key, 0);
         public static int GetInt(string key, int defaultValue) => Data.TryGetValue(key, out int v) ? v : defaultValue;
-        public static bool HasKey(string key) => Data.ContainsKey(key);
         public static void SetInt(string key, int value) { Data[key] = value; Save(); }
-        public static void DeleteKey(string key) { Data.Remove(key); Save(); }
-        public static void DeleteAll() { Data.Clear(); Save(); }
         public static void Save()
         {
             var data = Data;
@@ -141,13 +138,10 @@ namespace UnityEngine
     {
         public static bool WarmedUp { get; private set; }
         public static void WarmupAllShaders() => WarmedUp = true;
-        public static Shader Find(string name) => new Shader { name = name };
     }
 
     public static class Debug
     {
         public static void Log(object message) => Engine.Say("log " + message);
-        public static void LogWarning(object message) => Engine.Say("log warning " + message);
-        public static void LogError(object message) => Engine.Say("log error " + message);
     }
 }

@@ -18,9 +18,6 @@ namespace UnityEngine
         internal Transform() { }
 
         public Transform parent { get => m_parent; set => SetParent(value, true); }
-        public Transform root => m_parent is null ? this : m_parent.root;
-        public int childCount => m_children.Count;
-        public Transform GetChild(int i) => m_children[i];
 
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
@@ -58,9 +55,8 @@ namespace UnityEngine
             get => m_parent is null ? localRotation : m_parent.rotation * localRotation;
             set => localRotation = m_parent is null ? value : Quaternion.Inverse(m_parent.rotation) * value;
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 localEulerAngles { get => localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
         /// <summary>World scale, ignoring the skew a rotated non-uniform parent would add.</summary>
+        public Transform GetChild(int i) => m_children[i];
         public Vector3 lossyScale => m_parent is null ? localScale : Vector3.Scale(m_parent.lossyScale, localScale);
 
         public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
@@ -88,11 +84,6 @@ namespace UnityEngine
         }
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
         public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public Vector3 TransformVector(Vector3 v)
-        {
-            Vector3 local = localRotation * Vector3.Scale(localScale, v);
-            return m_parent is null ? local : m_parent.TransformVector(local);
-        }
         public Vector3 InverseTransformVector(Vector3 v)
         {
             Vector3 local = m_parent is null ? v : m_parent.InverseTransformVector(v);
