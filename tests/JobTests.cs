@@ -458,10 +458,12 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job21_DebugToolsTrianglesTestAppliesItsMeshOnU()
+    public void Job21_DebugToolsKeepTheCameraOnScreenAndApplyTheTrianglesOnU()
     {
         var scene = Build();
         Assert.NotNull(scene.Get<ColliderTriggerTest>());
+        Assert.True(Camera.main.allowMSAA);
+        Assert.False(Camera.main.forceIntoRenderTexture);
         var mesh = scene.Get<TrianglesTest>().GetComponent<MeshFilter>().sharedMesh;
         Assert.Empty(mesh.triangles);
         scene.Do("key U");
