@@ -107,8 +107,8 @@ public partial class GameScene
             camera.GetComponent<Bloom>().enabled, camera.allowHDR, camera.allowMSAA);
 
         var ball = Get<BallMovement>();
-        s.AppendFormat(CultureInfo.InvariantCulture, "ball: at {0:0.000} turn, height {1:0.00}, {2}, streak {3}/{4}{5}{6}, skin {7}\n",
-            ball.CurrentPos, ball.transform.position.y, ball.IsInteractable ? "alive" : "game over",
+        s.AppendFormat(CultureInfo.InvariantCulture, "ball: over ring position {0:0.000}, height {1:0.00}, {2}, streak {3}/{4}{5}{6}, skin {7}\n",
+            (1 - ball.CurrentPos) % 1, ball.transform.position.y, ball.IsInteractable ? "alive" : "game over",
             ball.SuperJumpStrike, ball.SuperJumpCount, ball.IsSuperJumpAvaliable ? ", super jump banked" : "",
             ball.GetComponent<MeshRenderer>().enabled ? "" : ", destroyed", Get<BallStoreManager>().ActiveBall.name);
 
