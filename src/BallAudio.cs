@@ -73,8 +73,8 @@ public class BallAudio : MonoBehaviour{
 
     void OnSuperJumpAvaliable(){
         EnableSuperJumpBackgroundAudio();
-        // Plays on the ball's own source, so it ignores the sound setting.
-        aSource.PlayOneShot(acOnGotSuperJump);
+        if(AudioManger.IsAudioOn)
+            aSource.PlayOneShot(acOnGotSuperJump);
         skipThatCollision = true;
     }
 

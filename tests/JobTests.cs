@@ -346,16 +346,20 @@ public class JobTests : GameTest
     public void Job15_SoundsPlayOnlyWhileTheSavedAudioSettingIsOn()
     {
         PlayerPrefs.SetInt(AudioManger.isAudioOn, 0);
-        var scene = Build();
+        var scene = Build(seed: 5);
         scene.Do("click 0");
-        Assert.True(scene.Jump());
+        for (int i = 0; i < Ball.SuperJumpCount; i++)
+            Assert.True(scene.Jump());
+        Assert.True(Ball.IsSuperJumpAvaliable);
         Assert.DoesNotContain("sound Jump", Log);
         Assert.DoesNotContain("sound Strike1", Log);
+        Assert.DoesNotContain("sound GotSuperJump", Log);
         Assert.Equal(0, scene.Get<AudioManger>().ASource.oneShotCount);
+        Assert.Equal(0, Ball.GetComponent<AudioSource>().oneShotCount);
         PlayerPrefs.SetInt(AudioManger.isAudioOn, 1);
         Assert.True(scene.Jump());
         Assert.Contains("sound Jump", Log);
-        Assert.Contains("sound Strike2", Log);
+        Assert.Contains("sound GroundCollision", Log);
     }
 
     [Fact]
