@@ -62,7 +62,7 @@ public class MonoBehaviourBatchPool<T> where T : MonoBehaviour, IPoolable
 
     public void EndBatch()
     {
-        for(int i = lastActive; i < instances.Count && instances[i].gameObject.activeSelf; i++)
+        for(int i = lastActive; i < instances.Count; i++)
         {
             instances[i].gameObject.SetActive(false);
         }

@@ -173,6 +173,19 @@ public class RuleTests : GameTest
     }
 
     [Fact]
+    public void AShorterHelixAfterAClimbLeavesNoRingOfTheOldOneActive()
+    {
+        Start();
+        Jump();
+        Jump();
+        Set(Helix.Instance, "minLevelHeight", 2);
+        Set(Helix.Instance, "randomLevelHeight", 0);
+        scene.Do("key C");
+        Assert.Equal(2, Helix.Instance.Height);
+        Assert.Equal(2, Engine.SceneObjects.Count(o => o.activeSelf && o.GetComponent<Cylinder>() != null));
+    }
+
+    [Fact]
     public void RangeUpdateShiftsResizesOrIgnoresAndMoveMinMovesItsFloor()
     {
         var changes = new List<int>();
