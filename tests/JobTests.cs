@@ -326,12 +326,10 @@ public class JobTests : GameTest
     public void Job14_ScreenSettingsTogglesSetResolutionShadowsAndMsaa()
     {
         var scene = Build();
-        int width = Screen.width, height = Screen.height;
         scene.Press("ScreenScaleControl.OnScreenResToggle", "true");
-        Assert.Equal((int)(width * 0.6666667f), Screen.width);
-        Assert.Equal((int)(height * 0.6666667f), Screen.height);
+        Assert.Equal((720, 1280), (Screen.width, Screen.height));
         scene.Press("ScreenScaleControl.OnScreenResToggle", "false");
-        Assert.Equal(width, Screen.width);
+        Assert.Equal((1080, 1920), (Screen.width, Screen.height));
         scene.Press("ScreenScaleControl.OnShadowsToggle", "false");
         Assert.Equal(ShadowQuality.Disable, QualitySettings.shadows);
         scene.Press("ScreenScaleControl.OnShadowsToggle", "true");
