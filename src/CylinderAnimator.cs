@@ -25,6 +25,11 @@ public class CylinderAnimator : Singleton<CylinderAnimator>
     {
         base.Awake();
         fullScale = fadeInRing.localScale;
+        // Heard before Helix hears the jump: a jump off the ring that is still fading in puts the
+        // next ring in place first.
+        var ball = Ball.Instance.BallMovement;
+        ball.EventOnStartJump += FinishFadeIn;
+        ball.EventOnSuperJump += FinishFadeIn;
     }
 
     public void FadeIn(Vector3 position)
@@ -35,9 +40,6 @@ public class CylinderAnimator : Singleton<CylinderAnimator>
 
     public void FadeOut(Vector3 position)
     {
-        // A jump off the ring that is still fading in needs the next ring in place at once.
-        if (!fadeIn.IsInterpolated)
-            PutNextCylinder();
         Fade(fadeOutRing, fadeOut, position, fullScale, Vector3.zero);
         CameraVFX.Instance.FadeOutBloom();
     }
@@ -63,6 +65,12 @@ public class CylinderAnimator : Singleton<CylinderAnimator>
         ring.localScale = from;
         ring.gameObject.SetActive(true);
         scale.Reuse(from, to);
+    }
+
+    private void FinishFadeIn()
+    {
+        if (!fadeIn.IsInterpolated)
+            PutNextCylinder();
     }
 
     private void PutNextCylinder()

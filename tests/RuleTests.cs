@@ -170,6 +170,12 @@ public class RuleTests : GameTest
         Assert.True(scene.Jump());
         Assert.Equal(1, Helix.Instance.CurrentIndex);
         Assert.Equal(2, Log.Count(l => l == "sound Jump"));
+        // In the air the swap is done: ring 0 and the indicator are off, the left ring fades out.
+        Assert.False(Helix.Instance.GetCylinder(0).gameObject.activeSelf);
+        Assert.False(Ball.PosIndicator.gameObject.activeSelf);
+        var fadeOut = Engine.SceneObjects.First(o => o.name == "FadeOutRing");
+        Assert.True(fadeOut.activeSelf);
+        Assert.Equal(Helix.Instance.GetCylinder(1).Position.y, fadeOut.transform.position.y, 3);
     }
 
     [Fact]
