@@ -115,14 +115,21 @@ public class JobTests : GameTest
         Assert.Equal(2, PlayerPrefs.GetInt(PlayerStats.gamesPlayedMemID));
     }
 
-    [Fact]
-    public void Job05_FourLandingsBankASuperJumpThatBreaksThroughTheRingAbove()
+    /// <summary>Starts the game and lands SuperJumpCount jumps in a row.</summary>
+    GameScene BankASuperJump()
     {
         var scene = Build(seed: 5);
         scene.Do("click 0");
         for (int i = 0; i < Ball.SuperJumpCount; i++)
             Assert.True(scene.Jump());
         Assert.True(Ball.IsSuperJumpAvaliable);
+        return scene;
+    }
+
+    [Fact]
+    public void Job05_FourLandingsBankASuperJumpThatBreaksThroughTheRingAbove()
+    {
+        var scene = BankASuperJump();
         Assert.Contains("sound GotSuperJump", Log);
         Assert.Contains("particles SuperJumpFire", Log);
         Assert.False(Ball.GetComponentInChildren<TrailRenderer>().enabled);
@@ -344,11 +351,7 @@ public class JobTests : GameTest
     public void Job15_SoundsPlayOnlyWhileTheSavedAudioSettingIsOn()
     {
         PlayerPrefs.SetInt(AudioManger.isAudioOn, 0);
-        var scene = Build(seed: 5);
-        scene.Do("click 0");
-        for (int i = 0; i < Ball.SuperJumpCount; i++)
-            Assert.True(scene.Jump());
-        Assert.True(Ball.IsSuperJumpAvaliable);
+        var scene = BankASuperJump();
         Assert.DoesNotContain("sound Jump", Log);
         Assert.DoesNotContain("sound Strike1", Log);
         Assert.DoesNotContain("sound GotSuperJump", Log);
