@@ -111,7 +111,7 @@ public class Helix : Singleton<Helix>
 			Cylinder nextCylinder = pool.Get();
 
 			GapInfo[] gapInfo = i != 0 ? GapGenerator.Instance.Generate(1f / cylinderSegments) : null;
-			nextCylinder.Create(gapInfo, 32);
+			nextCylinder.Create(gapInfo, cylinderSegments);
 
 			nextCylinder.Scale = cylinderScale;
 			nextCylinder.Position = position;

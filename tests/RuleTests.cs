@@ -192,6 +192,16 @@ public class RuleTests : GameTest
     }
 
     [Fact]
+    public void AHelixBuildsItsRingsWithItsSegmentCount()
+    {
+        Start();
+        Set(Helix.Instance, "cylinderSegments", 16);
+        scene.Do("key C");
+        // The top ring has no openings: a centre pair and three rim vertices a segment.
+        Assert.Equal(2 + 3 * 16, Helix.Instance.GetCylinder(0).GetComponent<MeshFilter>().sharedMesh.vertexCount);
+    }
+
+    [Fact]
     public void RangeUpdateShiftsResizesOrIgnoresAndMoveMinMovesItsFloor()
     {
         var changes = new List<int>();
