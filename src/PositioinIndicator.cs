@@ -130,6 +130,7 @@ public class PositioinIndicator : MonoBehaviour
 
         start = p;
         this.radius = radius;
+        this.p = p;
         P = p;
         step = 1f / resolution;
         

@@ -272,6 +272,13 @@ public class RuleTests : GameTest
         indicator.P = .99f;
         Assert.Equal(1, cleared);
         Assert.Equal(0f, material.color.a);
+        // Set up again just behind a ring that still has segments: the new ring shows whole.
+        indicator.SetUp(.5f, .25f, Vector3.zero);
+        indicator.P = .6f;
+        indicator.SetUp(.59f, .25f, Vector3.zero);
+        Assert.True(indicator.gameObject.activeSelf);
+        Assert.Equal(66, mesh.vertexCount);
+        Assert.Equal(1, cleared);
     }
 
     [Fact]
