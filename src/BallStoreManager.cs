@@ -121,7 +121,7 @@ public class BallStoreManager : View<BallStoreManager>
     /// </summary>
     void OnLevelCompleted()
     {
-        for (int i = 0; i < slots.Length; i++)
+        for (int i = 0; i < slots.Length && i < items.Length; i++)
         {
             if (slots[i].Locked && items[i].IsUnlocked)
             {
