@@ -402,7 +402,7 @@ public class BallMovement : MonoBehaviour {
         transform.position = position;
     }
 
-    public static readonly Quaternion o90o = Quaternion.Euler(0, 90, 0);
+    public static readonly Quaternion QuarterTurn = Quaternion.Euler(0, 90, 0);
 
     void OnBallPassedCylinder(Gap g){
         g.DestroyRuby();
@@ -456,7 +456,7 @@ public class BallMovement : MonoBehaviour {
         // The position fraction becomes an angle around the vertical axis, e.g. 0.25 is 90
         // degrees.
         var rot = Quaternion.Euler(0, currPosition * 360, 0);
-        transform.rotation = rot * o90o;
+        transform.rotation = rot * QuarterTurn;
         var pos = ground + rot * (dir * dstFromCenter);
         pos.y += halfStartScale.y;
         return pos;
