@@ -96,13 +96,13 @@ public class MonoBehaviourBatchPool<T> where T : MonoBehaviour, IPoolable
     }
 }
 
-public class MnBhvrPool<T> where T : MonoBehaviour
+public class MonoBehaviourPool<T> where T : MonoBehaviour
 {
     private Queue<T> free = new Queue<T>();
     private T prefab;
     private bool doControllLifeCycle;
 
-    public MnBhvrPool(T prefab, int startCount, bool doControllLifeCycle)
+    public MonoBehaviourPool(T prefab, int startCount, bool doControllLifeCycle)
     {
         this.prefab = prefab;
         this.doControllLifeCycle = doControllLifeCycle;
