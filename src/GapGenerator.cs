@@ -200,9 +200,9 @@ public class GapGenerator : Singleton<GapGenerator>
             float gapSpawnInfoPrevEnd = prevInfo.position + prevInfo.circumference;
             int prevRandomStep = Mathf.Max(0, (int)((info.position - gapSpawnInfoPrevEnd) / step) - BUFFER_RADIUS);
             prevRandomStep = Mathf.Max(0, prevRandomStep - randomSpacing);
-            prevInfo = result[(index + 1) % count].gapSpawnInfo;
+            GapSpawnInfo nextInfo = result[(index + 1) % count].gapSpawnInfo;
             // The last gap's next start is the ring end, 1, so gaps never wrap past it.
-            float gapSpawnInfoNextStart = index == count - 1 ? 1 : prevInfo.position;
+            float gapSpawnInfoNextStart = index == count - 1 ? 1 : nextInfo.position;
             float infoEnd = info.position + info.circumference;
             int nextRandomStep = Mathf.Max(0, (int)((gapSpawnInfoNextStart - infoEnd) / step) - BUFFER_RADIUS);
             nextRandomStep = Mathf.Max(0, nextRandomStep - randomSpacing);
@@ -233,7 +233,7 @@ public class GapGenerator : Singleton<GapGenerator>
         }
         // 0 gives all animated gaps a shared speed and a start of 0 or 1; 1 gives each its own
         // speed and phase.
-        int at = Random.Range(0, 2);
+        int animationType = Random.Range(0, 2);
         float animationSpeed = Random.Range(minAnimationSpeed, maxAnimationSpeed);
         for (int i = 0; i < count; i++)
         {
@@ -252,7 +252,7 @@ public class GapGenerator : Singleton<GapGenerator>
                 gi.PutAnimatedGap(animGap, animatedGapPool);
 
                 AnimationMode mode = AnimationMode.PingPong;
-                switch (at)
+                switch (animationType)
                 {
                     case 0:
                         animGap.SetUp(animationSpeed, Random.Range(0, 2), mode);
