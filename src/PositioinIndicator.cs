@@ -143,21 +143,21 @@ public class PositioinIndicator : MonoBehaviour
             PutVertices(p, i + 1);
 
             int offset = i * trisPerSegment;
-            int vertPerSegment = i * vertsPerSegment;
+            int vertOffset = i * vertsPerSegment;
             // Triangle entries from an earlier SetUp are overwritten in place rather than
             // appended.
             if (triangles.Count > offset)
             {
                 for (int j = 0; j < trisPerSegment; j++)
                 {
-                    triangles[j + offset] = vertPerSegment + GetTriangleIndex(j);
+                    triangles[j + offset] = vertOffset + GetTriangleIndex(j);
                 }
             }
             else
             {
                 for (int j = 0; j < trisPerSegment; j++)
                 {
-                    triangles.Add(vertPerSegment + GetTriangleIndex(j));
+                    triangles.Add(vertOffset + GetTriangleIndex(j));
                 }
             }
         }
