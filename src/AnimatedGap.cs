@@ -27,8 +27,7 @@ public class AnimatedGap : Gap
             // gives 0.7 in loop mode and 0.3 in ping-pong.
             x = (mode == AnimationMode.PingPong ? Mathf.PingPong(x, 1) : x % 1f) % 1f;
             // Eases the gap's motion near both ends.
-            float v = Helper.Smoothstep01(x);
-            Percent = v;
+            Percent = Helper.Smoothstep01(x);
             return true;
         }
         return false;

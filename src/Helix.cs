@@ -53,7 +53,7 @@ public class Helix : Singleton<Helix>
 	public Cylinder Current => pool.Get(CurrentIndex);
 	public Cylinder Next => (pool.ActiveCount) > CurrentIndex + 1 ? pool.Get(CurrentIndex + 1) : null;
 
-	public float Progress => (float)currentIndex / (float)pool.ActiveCount;
+	public float Progress => (float)currentIndex / pool.ActiveCount;
 
 	protected override void Awake()
 	{
