@@ -9,7 +9,7 @@ using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
-/// One test a job of DESIGN.md, played through the scene as the host builds it.
+/// One test a job of the game, played through the scene as the host builds it.
 /// </summary>
 public class JobTests : GameTest
 {
@@ -20,7 +20,7 @@ public class JobTests : GameTest
     static Helix Helix => Helix.Instance;
 
     [Fact]
-    public void Job01_StartBuildsTheSavedLevelsHelixInItsThemeWithTheSavedPreset()
+    public void StartBuildsTheSavedLevelsHelixInItsThemeWithTheSavedPreset()
     {
         PlayerPrefs.SetInt(Game.idLevel, 4);
         PlayerPrefs.SetInt("activePreset", 0);
@@ -51,7 +51,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job02_FirstClickOrTapStartsTheGameAndShowsTheScoreLaterOnesJump()
+    public void FirstClickOrTapStartsTheGameAndShowsTheScoreLaterOnesJump()
     {
         var scene = Build();
         Assert.False(Visible("Points"));
@@ -73,7 +73,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job03_JumpThroughARingScoresWithThePopUpAndSavesTheRecord()
+    public void JumpThroughARingScoresWithThePopUpAndSavesTheRecord()
     {
         var scene = Build();
         scene.Do("click 0");
@@ -95,7 +95,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job04_HittingARingOrLandingOverAnOpeningEndsTheGame()
+    public void HittingARingOrLandingOverAnOpeningEndsTheGame()
     {
         var scene = Build();
         scene.Do("click 0");
@@ -127,7 +127,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job05_FourLandingsBankASuperJumpThatBreaksThroughTheRingAbove()
+    public void FourLandingsBankASuperJumpThatBreaksThroughTheRingAbove()
     {
         var scene = BankASuperJump();
         Assert.Contains("sound GotSuperJump", Log);
@@ -144,7 +144,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job06_PassingARubyOpeningCollectsAndSavesARuby()
+    public void PassingARubyOpeningCollectsAndSavesARuby()
     {
         var scene = Build(seed: 5);
         var gap = scene.Rings[1].First(g => g.Gap.Item is Ruby).Gap;
@@ -158,7 +158,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job07_ADestroyerFliesTheBallThroughPowerRingsKeepingTheStreak()
+    public void ADestroyerFliesTheBallThroughPowerRingsKeepingTheStreak()
     {
         var scene = Build(seed: 29);
         scene.Do("click 0");
@@ -178,7 +178,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job08_CollectingTheRubyCircleOnTheTopRingCompletesTheLevel()
+    public void CollectingTheRubyCircleOnTheTopRingCompletesTheLevel()
     {
         PlayerPrefs.SetInt(Game.idLevel, 4);
         var scene = Build(seed: 1);
@@ -200,7 +200,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job09_SecondChanceYesPaysAndResumesNoGoesToGameOver()
+    public void SecondChanceYesPaysAndResumesNoGoesToGameOver()
     {
         PlayerPrefs.SetInt(GameUIController.Rubies, 10);
         var scene = Build();
@@ -227,7 +227,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job10_GameOverScreenShowsTryAgainScoreAndRecord()
+    public void GameOverScreenShowsTryAgainScoreAndRecord()
     {
         var scene = Build();
         scene.Do("click 0");
@@ -250,7 +250,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job11_ContinueAndMenuBuildANewHelixHidePanelsAndClearSplashes()
+    public void ContinueAndMenuBuildANewHelixHidePanelsAndClearSplashes()
     {
         var scene = Build();
         scene.Do("click 0");
@@ -276,7 +276,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job12_BallStoreChoosesBuysAndShowsAchievementProgress()
+    public void BallStoreChoosesBuysAndShowsAchievementProgress()
     {
         PlayerPrefs.SetInt(GameUIController.Rubies, 12);
         var scene = Build(mobile: true);
@@ -312,7 +312,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job13_QualityMenuAppliesAndSavesTheChosenPreset()
+    public void QualityMenuAppliesAndSavesTheChosenPreset()
     {
         var scene = Build();
         Assert.Equal(810, Screen.width);
@@ -330,7 +330,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job14_ScreenSettingsTogglesSetResolutionShadowsAndMsaa()
+    public void ScreenSettingsTogglesSetResolutionShadowsAndMsaa()
     {
         var scene = Build();
         scene.Press("ScreenScaleControl.OnScreenResToggle", "true");
@@ -348,7 +348,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job15_SoundsPlayOnlyWhileTheSavedAudioSettingIsOn()
+    public void SoundsPlayOnlyWhileTheSavedAudioSettingIsOn()
     {
         PlayerPrefs.SetInt(AudioManger.isAudioOn, 0);
         var scene = BankASuperJump();
@@ -364,7 +364,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job16_RatePromptComesAfterNGamesYesOpensTheLinkForGoodNoPostpones()
+    public void RatePromptComesAfterNGamesYesOpensTheLinkForGoodNoPostpones()
     {
         PlayerPrefs.SetInt(PlayerStats.gamesPlayedMemID, 6);
         var scene = Build();
@@ -387,7 +387,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job17_EscapeShowsTheExitHintAndASecondEscapeQuits()
+    public void EscapeShowsTheExitHintAndASecondEscapeQuits()
     {
         var scene = Build();
         scene.Wait(150);
@@ -403,7 +403,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job18_PlayerStatsSaveGamesPlayedLastGameAndFirstRunDate()
+    public void PlayerStatsSaveGamesPlayedLastGameAndFirstRunDate()
     {
         var scene = Build();
         var file = DataPath + PlayerStats.FIRST_RUN_DATE;
@@ -422,7 +422,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job19_CameraFollowsStopsAtGameOverAndEffectsRestart()
+    public void CameraFollowsStopsAtGameOverAndEffectsRestart()
     {
         var scene = Build();
         var camera = Camera.main.transform;
@@ -451,7 +451,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job20_AnalyticsActivateOnInitAndOnResume()
+    public void AnalyticsActivateOnInitAndOnResume()
     {
         var scene = Build();
         Assert.True(FB.IsInitialized);
@@ -463,7 +463,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job21_DebugToolsKeepTheCameraOnScreenAndApplyTheTrianglesOnU()
+    public void DebugToolsKeepTheCameraOnScreenAndApplyTheTrianglesOnU()
     {
         var scene = Build();
         Assert.NotNull(scene.Get<ColliderTriggerTest>());
@@ -477,7 +477,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job22_ValueAssetsReturnTheirValues()
+    public void ValueAssetsReturnTheirValues()
     {
         T Asset<T>(params object[] fields) where T : ScriptableObject
         {
@@ -509,7 +509,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Job23_PoolsReuseRingsAndOpeningsAcrossHelices()
+    public void PoolsReuseRingsAndOpeningsAcrossHelices()
     {
         var scene = Build();
         var rings = Enumerable.Range(0, Helix.Height).Select(Helix.GetCylinder).ToList();
